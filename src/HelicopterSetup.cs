@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class HelicopterSetup
+{
+    public HelicopterController helicopter_controller;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class SpaceShipSetup
+{
+    public SpaceShipController space_ship_controller;
+}
