@@ -128,7 +128,7 @@ public class GameManager : Photon.MonoBehaviour {
                     Vehicle vehicle = hit.transform.GetComponent<Vehicle>();
                     if (vehicle.PlayersInVehicle() && RoomProperties.GetGameMode() != RoomProperties.GameMode.Building_Private) return;
                 }
-                if (RoomProperties.GetGameMode() == RoomProperties.GameMode.Building)
+                if (RoomProperties.GetGameMode() == RoomProperties.GameMode.Building_Free)
                 {
                     if (prop.photonView.isMine) PhotonNetwork.Destroy(hit.transform.gameObject);
                     else prop.photonView.RPC("Remove", PhotonTargets.Others);
@@ -164,7 +164,7 @@ public class GameManager : Photon.MonoBehaviour {
         StartCoroutine(SpawnObjectTimer());
         MessageMaxObjects(name);
 
-        if (RoomProperties.GetGameMode() == RoomProperties.GameMode.Building)
+        if (RoomProperties.GetGameMode() == RoomProperties.GameMode.Building_Free)
         {
             if (PhotonNetwork.isMasterClient) SpawnObjectMaster(name, position);           
             else photonView.RPC("SpawnObjectMaster", PhotonTargets.MasterClient, name, position);            

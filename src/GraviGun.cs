@@ -80,7 +80,7 @@ public class GraviGun : Photon.MonoBehaviour {
             {
                 current_prop = hit.transform.gameObject.GetComponent<Prop>();
                 if (current_prop == null) return;
-                if (RoomProperties.GetGameMode() == RoomProperties.GameMode.Building)
+                if (RoomProperties.GetGameMode() == RoomProperties.GameMode.Building_Free)
                 {
                     if (!current_prop.CanGet() && !take_process) return;
                 }

@@ -13,7 +13,7 @@ public class Mechanism : Photon.MonoBehaviour
 
     public void DoAction()
     {
-        if (RoomProperties.GetGameMode() == GameMode.Deathmatch)
+        if (RoomProperties.GetGameMode() == RoomProperties.GameMode.Building_Free)
         {
             if (photonView.isMine)
             {

@@ -64,7 +64,7 @@ public class Relakma : MonoBehaviour, IRewardedVideoAdListener
         // Shows a toast instead of failing silently when no video is ready.
         if (!Appodeal.isLoaded(128))
         {
-            AndroidToast.ShowToastNotification(Localization.Instance.GetWord("VideoNotLoaded"));
+            GlobalCommand.ShowMessageToast(Localization.Instance.GetWord("VideoNotLoaded"));
             return;
         }
         Appodeal.show(128);

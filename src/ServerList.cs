@@ -97,7 +97,7 @@ public class ServerList : MonoBehaviour {
     {
         if (int.Parse(codeAndMsg[0].ToString()) == 32765)
         {
-            AndroidToast.ShowToastNotification(Localization.Instance.GetWord("ServerFull"), 0);
+            GlobalCommand.ShowMessageToast(Localization.Instance.GetWord("ServerFull"));
         }
     }
 

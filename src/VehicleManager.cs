@@ -51,7 +51,7 @@ public class VehicleManager : Photon.MonoBehaviour {
     {
         sit_down_process = true;
         int id = PhotonNetwork.player.ID;
-        if (RoomProperties.GetGameMode() == RoomProperties.GameMode.PvP)
+        if (RoomProperties.GetGameMode() == RoomProperties.GameMode.Building_Free)
         {
             //Это значит, что пилота ещё нет, то, чтобы зафризить машину - игрок захватывает её, является пилотом и только потом может выйти/отдать управление из машины
             if (vehicle.CanSitOnDriverPlace())
