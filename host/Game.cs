@@ -22,10 +22,12 @@ namespace Host
         static readonly HashSet<Text> chat_printed = new HashSet<Text>();
         static readonly Dictionary<GameObject, Vector2> pointers = new Dictionary<GameObject, Vector2>();
 
-        // Starts the game as a fresh run in folder, where the preferences and saves are kept.
+        // Starts the game as a fresh run in folder, where the preferences and saves are kept, as in
+        // the Unity project's folder.
         public static void Start(string folder = null)
         {
             if (folder != null) Directory.SetCurrentDirectory(folder);
+            Directory.CreateDirectory("Assets/Resources");
             Engine.Reset();
             if (!registered) Scenes.Register();
             registered = true;

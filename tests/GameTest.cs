@@ -18,8 +18,11 @@ public abstract class GameTest : IDisposable
         GlobalSettings.sensitivity = 0.9f;
         GlobalSettings.far = 900f;
         GlobalCommand.email = null;
-        Game.Start(folder);
+        Restart();
     }
+
+    // The next run in the same folder.
+    protected void Restart() => Game.Start(folder);
 
     protected List<string> Run(params string[] lines) => lines.SelectMany(Game.Run).ToList();
 
