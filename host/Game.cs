@@ -1,6 +1,7 @@
 // The start: what the Unity player does for the game here. It builds the prefabs and scenes,
 // loads the menu and runs one frame after each typed command, in place of taps.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -109,7 +110,7 @@ namespace Host
                     CrossPlatformInputManager.SetButtonUp(words[1]);
                     return null;
                 case "axis":
-                    CrossPlatformInputManager.SetAxis(words[1], Number(words[2]));
+                    CrossPlatformInputManager.SetAxis(rest.Substring(0, rest.LastIndexOf(' ')), Number(words.Last()));
                     return null;
                 case "key":
                     Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
@@ -260,8 +261,8 @@ namespace Host
             var lines = new List<string> { PathOf(g.transform) + " tag " + g.tag + " at " + g.transform.position + (g.activeSelf ? "" : " inactive") };
             foreach (var c in g.GetComponents<Component>().Where(c => !(c is Transform)))
             {
-                var fields = c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(string) || f.FieldType.IsValueType);
-                lines.Add("  " + c.GetType().Name + " " + string.Join(", ", fields.Select(f => f.Name + "=" + f.GetValue(c))));
+                var fields = c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => f.FieldType.IsValueType || f.FieldType == typeof(string) || f.GetValue(c) is IDictionary);
+                lines.Add("  " + c.GetType().Name + " " + string.Join(", ", fields.Select(f => f.Name + "=" + (f.GetValue(c) is IDictionary d ? string.Join(" ", d.Keys.Cast<object>().Select(k => k + ":" + d[k])) : f.GetValue(c)))));
             }
             return string.Join(Environment.NewLine, lines);
         }

@@ -34,7 +34,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public Avatar avatar;
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        public readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
