@@ -60,8 +60,8 @@ public class ScrollRectOptimizer : MonoBehaviour
         }
         swith_buttons.Clear();
 
-        int count = (page == 1) ? 0 : room_count * page - room_count + 1;
-        int count1 = (count == 0) ? 1 : count;
+        int count = room_count * page - room_count;
+        int count1 = count + 1;
         int room_count1 = (count + room_count > room_info.Length) ? room_info.Length : (count + room_count);
 
         if (pages > 1)
@@ -75,7 +75,7 @@ public class ScrollRectOptimizer : MonoBehaviour
             swith_buttons.Add(button_instantiate);
         }
 
-        for (int i = count; i <= count + room_count; i++)
+        for (int i = count; i < count + room_count; i++)
         {
             if (i >= room_info.Length) break;
 
