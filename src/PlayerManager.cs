@@ -58,6 +58,7 @@ public class PlayerManager : Photon.MonoBehaviour
     // Update is called once per frame
     private void Update ()
     {
+        if (photonView.isMine) UpdateDamageScreen();
     }
 
     private void UpdateDamageScreen()
@@ -89,7 +90,8 @@ public class PlayerManager : Photon.MonoBehaviour
         if (photonView.isMine)
         {
             if (death) return;
-            hp += damage;
+            hp -= damage;
+            damaged = true;
 		
             gui_manager.SetSliderHpValue(hp, 100);
 
@@ -128,10 +130,10 @@ public class PlayerManager : Photon.MonoBehaviour
     private IEnumerator Regeneration()
     {
         yield return new WaitForSeconds(10);
-        while (!damaged && hp != 100 && !death)
+        while (!damaged && hp < 100 && !death)
         {
             yield return new WaitForSeconds(0.5f);
-            hp += 1;
+            hp = Mathf.Min(hp + 1, 100);
             gui_manager.SetSliderHpValue(hp, 100);
         }
 

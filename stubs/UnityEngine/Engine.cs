@@ -498,10 +498,11 @@ namespace UnityEngine
             var c = CultureInfo.InvariantCulture;
             if (type == typeof(string) || type == typeof(object)) return text;
             if (type.IsEnum) return Enum.Parse(type, text, true);
-            if (type == typeof(Vector3))
+            if (type == typeof(Vector3) || type == typeof(Quaternion))
             {
                 var p = text.Split(',').Select(s => float.Parse(s, c)).ToArray();
-                return new Vector3(p[0], p[1], p[2]);
+                var v = new Vector3(p[0], p[1], p[2]);
+                return type == typeof(Vector3) ? v : (object)Quaternion.Euler(v);
             }
             if (typeof(Component).IsAssignableFrom(type)) return Live<Component>().FirstOrDefault(x => type.IsInstanceOfType(x) && x.name == text);
             if (type == typeof(GameObject)) return Objects().FirstOrDefault(g => g.name == text);
