@@ -437,6 +437,8 @@ namespace Host
                 var price = Go("PricePanel", b.gameObject);
                 return new Shop.PacksShopSetup { ItemId = "pack_" + i, number_pack = i, price = 1000 * (i + 1), buy_select_buttons = b, buy_select_text = LabelOf(b), price_panel = price, price_text = Label(price, "Price", "") };
             }).ToArray();
+            var hat = Btn(shop_panel, "Hat");
+            hat.onClick.AddPersistentListener(hat.gameObject.Add<ItemInventory>(i => { i.ItemId = "item_hat"; i.price = 100; i.button_text = LabelOf(hat); }), "Buy");
             Btn(shop_panel, "Back", menu, "ActiveShop", false);
 
             settings.graphic_drop_down = Bind(Ui<Dropdown>(settings_panel, "Graphics"), settings, "SetGraphic");

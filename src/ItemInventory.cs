@@ -10,6 +10,14 @@ public class ItemInventory : MonoBehaviour {
     PlayFabLogin play_fab_login;
 
     void Start () {
+        SetupItem(FindObjectOfType<PlayFabLogin>());
+        PlayFabLogin.OnChanged += UpdateItem;
+        UpdateItem();
+    }
+
+    void OnDestroy()
+    {
+        PlayFabLogin.OnChanged -= UpdateItem;
     }
 
     public void SetupItem(PlayFabLogin play_manager)

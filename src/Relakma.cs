@@ -29,8 +29,8 @@ public class Relakma : MonoBehaviour, IRewardedVideoAdListener
     }
 
     /// <summary>
-    /// Appodeal is initialized only in scene index 0. Other scenes only register callbacks, so
-    /// scene 0 must run first.
+    /// Appodeal is initialized only in scene index 0. Every scene registers the rewarded-video
+    /// callbacks, so a video watched in any scene pays.
     /// </summary>
     void Start()
     {
@@ -39,10 +39,7 @@ public class Relakma : MonoBehaviour, IRewardedVideoAdListener
             // 1 and 128 are the same values checked in ShowInterstitial and ShowRewardedVideo.
             Appodeal.initialize(appKey, 1 | 128);
         }
-        else
-        {
-            Appodeal.setRewardedVideoCallbacks(this);
-        }
+        Appodeal.setRewardedVideoCallbacks(this);
     }
 
     public bool InterstitialIsLoaded()

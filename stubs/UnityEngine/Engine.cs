@@ -89,9 +89,10 @@ namespace UnityEngine
             Build(scenes[index].build);
         }
 
+        // A fresh run: what is left is torn down as a quitting player does, with OnDisable and OnDestroy.
         public static void Reset()
         {
-            foreach (var g in objects) g.destroyed = true;
+            foreach (var g in objects.Where(g => g.transform.parent == null).ToList()) Remove(g);
             objects.Clear();
             behaviours.Clear();
             foreach (var list in new IList[] { built, doomed, timed, routines, invokes, later, log }) list.Clear();
