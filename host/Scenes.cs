@@ -286,8 +286,8 @@ namespace Host
             var tool = setup.tool_menu = Go("tool_menu", g, false);
             var tabs = Go("Tabs", tool);
             var category = tool.AddComponent<CategoryChange>();
-            string[] names = { "Props", "Vehicles", "Mechanisms", "Packs" };
-            string[][] spawn = { new[] { "Prop_Box", "Prop_Barrel", "Prop_Mine" }, new[] { "Car", "Aeroplane", "Helicopter", "SpaceShip", "Chair" }, new[] { "Door" }, new string[0] };
+            string[] names = { "Props", "Vehicles", "Mechanisms", "Packs", "Saves" };
+            string[][] spawn = { new[] { "Prop_Box", "Prop_Barrel", "Prop_Mine" }, new[] { "Car", "Aeroplane", "Helicopter", "SpaceShip", "Chair" }, new[] { "Door" }, new string[0], new string[0] };
             category.category = names.Select((n, i) => Go(n + "Panel", tool, i == 0)).ToArray();
             for (int i = 0; i < names.Length; i++)
             {
@@ -299,6 +299,16 @@ namespace Host
             ship.Add<SpaceButton>(b => b.lock_icon = Ui<Image>(ship, "Lock", false));
             var packs = category.category[3].Add<Packs>(p => p.not_buy_panel = Go("NotBought", category.category[3]));
             for (int i = 0; i < 2; i++) Btn(category.category[3], "Pack" + i, packs, "TryActivePack", i);
+            var saves = category.category[4];
+            var saves_list = saves.Add<SavesList>(l =>
+            {
+                l.button = save_button.GetComponent<Button>();
+                l.parent_button = Go("SaveList", saves).transform;
+                l.save_name_field = Field(saves, "SaveFileName");
+                l.confirm_panel = Go("ConfirmPanel", saves, false);
+            });
+            Btn(saves, "Save", saves_list, "CreateNewFile");
+            Btn(saves_list.confirm_panel, "Confirm", saves_list, "ConfirmRewrite");
             Btn(tool, "Close", manager, "ActiveToolMenu");
 
             foreach (var panel in new[] { "car_panel", "aeroplane_panel", "helicopter_panel", "space_ship_panel", "free_look_panel" })

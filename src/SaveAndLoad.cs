@@ -163,9 +163,9 @@ public class SaveAndLoad : MonoBehaviour
             {
                 if (RoomProperties.GetPropsCount() >= RoomProperties.GetMaxProps())
                 {
-                    // Reaching either limit stops the whole load, including later entries of the
-                    // other kind.
-                    break;
+                    // An entry past its kind's limit is skipped; later entries of the other kind
+                    // still load.
+                    continue;
                 }
                 RoomProperties.AddPropsCount(1);
             }
@@ -173,7 +173,7 @@ public class SaveAndLoad : MonoBehaviour
             {
                 if(RoomProperties.GetVehiclesCount() >= RoomProperties.GetMaxVehicles())
                 {
-                    break;
+                    continue;
                 }
                 RoomProperties.AddVehiclesCount(1);
             }
@@ -237,9 +237,9 @@ public class SaveAndLoad : MonoBehaviour
     XmlAttribute attribute(string name, XmlDocument doc, float value)
 	{
 		XmlAttribute attribute = doc.CreateAttribute (name);
-		// Uses the current culture. GetFloat parses with the current culture too, so saves read
-		// back reliably only under the same decimal separator.
-		attribute.Value = value.ToString();
+		// Uses the invariant culture, as GetFloat does, so saves read back under any decimal
+		// separator.
+		attribute.Value = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		return attribute;
 	}
 
@@ -270,7 +270,7 @@ public class SaveAndLoad : MonoBehaviour
         // origin.
         try
         {
-            return float.Parse(node.Attributes[name].Value);
+            return float.Parse(node.Attributes[name].Value, System.Globalization.CultureInfo.InvariantCulture);
         }
         catch
         {

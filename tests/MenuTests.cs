@@ -102,8 +102,9 @@ public class MenuTests : GameTest
         Assert.Equal(Find<Button>("Space").transform.position, Find<Transform>("Selected").position);
 
         Find<MainMenu>().connect.SetActive(true);
+        float angle = Find<RotateIcon>().transform.eulerAngles.z;
         Run("wait 1");
-        Assert.Equal(360f - 51f, Find<RotateIcon>().transform.eulerAngles.z, 1);
+        Assert.Equal(angle - 51f, Find<RotateIcon>().transform.eulerAngles.z, 1);
     }
 
     [Fact]

@@ -23,7 +23,7 @@ public class ServerTests : GameTest
         Assert.True(menu.main_menu.activeSelf && !menu.multiplayer_panel.activeSelf);
 
         Appodeal.LoadForTest(1);
-        Run("click Play");
+        Run("click Play", "wait 0");
         Assert.False(Appodeal.isLoaded(1) || menu.multiplayer_panel.activeSelf);
         Run("wait 0.5");
         Assert.True(menu.multiplayer_panel.activeSelf);

@@ -28,7 +28,7 @@ namespace UnityEngine
         static readonly List<(Object obj, int frame)> timed = new List<(Object, int)>();
         static readonly List<Routine> routines = new List<Routine>();
         static readonly List<(MonoBehaviour owner, string method, int frame)> invokes = new List<(MonoBehaviour, string, int)>();
-        static readonly List<Action> later = new List<Action>();
+        static readonly List<(Action action, int frame)> later = new List<(Action, int)>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static bool cloning;
         static int next_scene = -1;
@@ -191,6 +191,13 @@ namespace UnityEngine
             if (!g.live) return;
             if (was && !g.activeInHierarchy) Deactivate(g);
             else if (!was && g.activeInHierarchy) Activate(g);
+        }
+
+        // A parent's change of activity reaches the object as SetActive would.
+        internal static void Moved(GameObject g, bool was_active)
+        {
+            if (was_active) Deactivate(g);
+            else Activate(g);
         }
 
         internal static void SetEnabled(Behaviour c, bool value)
@@ -416,7 +423,8 @@ namespace UnityEngine
 
         internal static void Invoke(MonoBehaviour owner, string method, float time) => invokes.Add((owner, method, frame + Frames(time)));
 
-        internal static void Later(Action action) => later.Add(action);
+        // On the next frame: what a command or a frame asks of a server takes effect after that frame.
+        internal static void Later(Action action) => later.Add((action, frame + 1));
 
         static void RunRoutines()
         {
@@ -437,8 +445,8 @@ namespace UnityEngine
 
         public static void Frame()
         {
-            var now = later.ToList();
-            later.Clear();
+            var now = later.Where(l => l.frame <= frame).Select(l => l.action).ToList();
+            later.RemoveAll(l => l.frame <= frame);
             foreach (var action in now)
             {
                 try { action(); }

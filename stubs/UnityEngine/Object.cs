@@ -148,6 +148,7 @@ namespace UnityEngine
 
         public void SetParent(Transform p, bool worldPositionStays = true)
         {
+            bool was = gameObject.activeInHierarchy;
             Vector3 p0 = position, s0 = lossyScale;
             Quaternion r0 = rotation;
             parent_transform?.children.Remove(this);
@@ -160,6 +161,7 @@ namespace UnityEngine
                 local_scale = p == null ? s0 : Div(s0, p.lossyScale);
             }
             if (p != null && p.gameObject.live && !gameObject.live) Engine.Wake(gameObject);
+            else if (gameObject.live && was != gameObject.activeInHierarchy) Engine.Moved(gameObject, was);
         }
 
         public Vector3 localPosition { get => local_position; set => local_position = value; }
