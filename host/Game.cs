@@ -128,14 +128,16 @@ namespace Host
 
         #region Components and members
 
-        // "Type" or "Type[i]": the i-th active component of that type, or null for a static type.
+        // "Type" or "Type[i]": the i-th active component of that type; null for the other players
+        // and the player, whose members are static. No other stand-in is reached.
         static object Target(string text, out Type type)
         {
             var m = Regex.Match(text, @"^(\w+)(?:\[(\d+)\])?$");
             string name = m.Groups[1].Value;
             type = new[] { typeof(GameManager), typeof(Engine), typeof(PhotonServer), typeof(Game) }.SelectMany(t => t.Assembly.GetTypes()).FirstOrDefault(t => t.Name == name)
                 ?? throw new ArgumentException("no type " + name);
-            if (!typeof(Component).IsAssignableFrom(type)) return null;
+            if (type == typeof(PhotonServer) || type == typeof(Engine)) return null;
+            if (!typeof(Component).IsAssignableFrom(type)) throw new ArgumentException("no component or other player's part " + name);
             var t2 = type;
             int index = m.Groups[2].Success ? int.Parse(m.Groups[2].Value) : 0;
             return Engine.Live<Component>().Where(c => t2.IsInstanceOfType(c)).ElementAtOrDefault(index) ?? throw new ArgumentException("no active " + text);

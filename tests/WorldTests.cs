@@ -22,7 +22,9 @@ public class WorldTests : GameTest
         Assert.Equal(1f, Player.position.y, 2);
         Assert.True(Find<PlayerControllerRigidbody>().grounded);
 
-        Run("touch TouchPad 0 0", "drag TouchPad 100 100", "wait 0.2", "release TouchPad 100 100");
+        Run("touch TouchPad 0 0", "drag TouchPad 100 100", "wait 0.02");
+        Assert.True(Find<SmoothCamera>().transform.localPosition.x < 0f);
+        Run("wait 0.2", "release TouchPad 100 100");
         Assert.Equal(27f, Player.eulerAngles.y, 1);
         Assert.Equal(360f - 27f, Find<PlayerManager>().camera.localEulerAngles.x, 1);
     }
