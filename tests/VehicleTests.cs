@@ -51,7 +51,7 @@ public class VehicleTests : GameTest
         Assert.Equal(new[] { "Bob", PhotonNetwork.playerName }, car.nickname_points.Select(p => p.GetComponentInChildren<TextMesh>().text));
         Assert.False(car.CanSit());
         var label = car.nickname_points[0].GetComponentInChildren<LookAtCamera>().transform;
-        Assert.True(Vector3.Dot(label.forward, (Camera.main.transform.position - label.position).normalized) > 0.99f);
+        Assert.True((label.forward - (Camera.main.transform.position - label.position).normalized).magnitude < 0.01f);
 
         Run("key F", "wait 0.1");
         var chair = SitIn("Chair");

@@ -22,7 +22,6 @@ namespace UnityEngine
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public override string ToString() => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
     }
 
     [Serializable]
@@ -43,7 +42,6 @@ namespace UnityEngine
         public static Vector3 up => new Vector3(0f, 1f, 0f);
         public static Vector3 down => new Vector3(0f, -1f, 0f);
         public static Vector3 right => new Vector3(1f, 0f, 0f);
-        public static Vector3 left => new Vector3(-1f, 0f, 0f);
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
         public static Vector3 back => new Vector3(0f, 0f, -1f);
 
@@ -52,7 +50,6 @@ namespace UnityEngine
         public Vector3 normalized => magnitude > 1E-05f ? this / magnitude : zero;
 
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-        public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
@@ -228,8 +225,6 @@ namespace UnityEngine
         public static float Clamp01(float v) => Clamp(v, 0f, 1f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float Min(float a, float b) => a < b ? a : b;
-        public static float Max(float a, float b) => a > b ? a : b;
-        public static float Abs(float v) => Math.Abs(v);
         public static int CeilToInt(float v) => (int)Math.Ceiling(v);
         public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
         public static float PingPong(float t, float length)

@@ -143,7 +143,6 @@ namespace UnityEngine
 
         public Transform parent { get => parent_transform; set => SetParent(value); }
         public Transform root => parent_transform == null ? this : parent_transform.root;
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform p, bool worldPositionStays = true)

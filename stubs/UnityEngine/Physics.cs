@@ -81,7 +81,7 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point, normal;
+        public Vector3 point;
         public float distance;
         public Collider collider;
 
@@ -123,10 +123,8 @@ namespace UnityEngine
                 if ((layerMask & 1 << c.gameObject.layer) == 0) continue;
                 c.Bounds(out var min, out var max);
                 if (Overlap(ray.origin, ray.origin, min, max, -1)) continue;
-                if (!Enter(ray, min, max, out float t, out int axis) || t > maxDistance || (hit.collider != null && t >= hit.distance)) continue;
-                var normal = Vector3.zero;
-                if (axis >= 0) normal[axis] = -Math.Sign(ray.direction[axis]);
-                hit = new RaycastHit { point = ray.origin + ray.direction * t, normal = normal, distance = t, collider = c };
+                if (!Enter(ray, min, max, out float t) || t > maxDistance || (hit.collider != null && t >= hit.distance)) continue;
+                hit = new RaycastHit { point = ray.origin + ray.direction * t, distance = t, collider = c };
             }
             return hit.collider != null;
         }
@@ -138,11 +136,10 @@ namespace UnityEngine
             return (p - position).sqrMagnitude <= radius * radius;
         }).ToArray();
 
-        static bool Enter(Ray r, Vector3 min, Vector3 max, out float t, out int axis)
+        static bool Enter(Ray r, Vector3 min, Vector3 max, out float t)
         {
             float near = 0f, far = float.MaxValue;
             t = 0f;
-            axis = -1;
             for (int i = 0; i < 3; i++)
             {
                 float o = r.origin[i], d = r.direction[i];
@@ -153,11 +150,7 @@ namespace UnityEngine
                 }
                 float t1 = (min[i] - o) / d, t2 = (max[i] - o) / d;
                 if (t1 > t2) (t1, t2) = (t2, t1);
-                if (t1 > near)
-                {
-                    near = t1;
-                    axis = i;
-                }
+                near = Math.Max(near, t1);
                 far = Math.Min(far, t2);
                 if (near > far) return false;
             }
