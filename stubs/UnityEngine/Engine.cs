@@ -14,7 +14,8 @@ namespace UnityEngine
         public const float step = 0.02f;
         public static readonly List<string> log = new List<string>();
         public static readonly string[] layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
-        public static bool building, quit;
+        public static bool quit;
+        static bool building;
         public static event Action onReset;
 
         internal static int frame;
