@@ -90,7 +90,7 @@ public class WeaponTests : GameTest
         Assert.False(mine.explode_setup.explode);
         Assert.True(Vector3.Distance(position, mine.transform.position) > 1f);
         Run("wait 3");
-        Assert.Empty(Engine.Objects().Where(g => g.name == "Explosion(Clone)"));
+        Assert.DoesNotContain(Engine.Objects(), g => g.name == "Explosion(Clone)");
     }
 
     [Fact]

@@ -121,7 +121,7 @@ public class WorldTests : GameTest
         Assert.True(frozen.y > 1f);
         Assert.Null(box.transform.parent);
         Assert.True(box.is_kinematic && box.GetComponent<Rigidbody>().isKinematic);
-        Assert.False(Engine.Live<Button>().Any(b => b.name == "Freeze"));
+        Assert.DoesNotContain(Engine.Live<Button>(), b => b.name == "Freeze");
 
         Run("aim Prop_Box(Clone)", "press Fire", "wait 0.1", "press Fire", "wait 1");
         Assert.False(box.GetComponent<Rigidbody>().isKinematic);
