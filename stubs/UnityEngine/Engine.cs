@@ -189,12 +189,10 @@ namespace UnityEngine
             if (g.active_self == value) return;
             bool was = g.activeInHierarchy;
             g.active_self = value;
-            if (!g.live) return;
-            if (was && !g.activeInHierarchy) Deactivate(g);
-            else if (!was && g.activeInHierarchy) Activate(g);
+            if (g.live && was != g.activeInHierarchy) Moved(g, was);
         }
 
-        // A parent's change of activity reaches the object as SetActive would.
+        // A change of activity, the object's own or its parent's, as Unity reports it.
         internal static void Moved(GameObject g, bool was_active)
         {
             if (was_active) Deactivate(g);

@@ -175,13 +175,14 @@ namespace UnityEngine
             float dt = Engine.step;
             var all = All();
             var solid = all.Where(c => !c.isTrigger).ToList();
+            var attached = all.ToDictionary(c => c, c => c.attachedRigidbody);
             var contacts = new Dictionary<(Collider, Collider), Vector3>();
             foreach (var body in Engine.Live<Rigidbody>().Where(b => !b.isKinematic))
             {
                 if (body.useGravity) body.velocity += gravity * dt;
                 body.velocity *= Mathf.Clamp01(1f - body.drag * dt);
-                var own = solid.Where(c => c.attachedRigidbody == body).ToList();
-                var others = solid.Where(c => c.attachedRigidbody != body).ToList();
+                var own = solid.Where(c => attached[c] == body).ToList();
+                var others = solid.Where(c => attached[c] != body).ToList();
                 Vector3 v = body.velocity;
                 for (int axis = 0; axis < 3; axis++)
                 {
@@ -210,7 +211,7 @@ namespace UnityEngine
                     p[axis] += d;
                     body.transform.position = p;
                     if (blocker == null) continue;
-                    var other = blocker.attachedRigidbody;
+                    var other = attached[blocker];
                     contacts[Pair(mover, blocker)] = body.velocity - (other != null ? other.velocity : Vector3.zero);
                     v[axis] = 0f;
                 }
@@ -222,7 +223,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < all.Count; j++)
                 {
                     Collider a = all[i], b = all[j];
-                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    Rigidbody ra = attached[a], rb = attached[b];
                     if (!a.isTrigger && !b.isTrigger || ra == null && rb == null || ra != null && ra == rb) continue;
                     a.Bounds(out var a0, out var a1);
                     b.Bounds(out var b0, out var b1);
