@@ -126,16 +126,27 @@ namespace Host
 
         static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
 
+        // Commands stand for taps on what a scene binds: the shop, the coins and the ads' rewards are
+        // reached by click and play only, and of the engine only the phone's pause.
+        static readonly Type[] services = { typeof(PlayFabLogin), typeof(MoneyAdd), typeof(ItemInventory), typeof(Shop), typeof(Relakma) };
+
+        static void Reach(Type type, string member)
+        {
+            if (services.Any(s => s.IsAssignableFrom(type)) || type == typeof(Engine) && member != nameof(Engine.ApplicationPause))
+                throw new ArgumentException("commands don't reach " + type.Name + "." + member);
+        }
+
         #region Components and members
 
         // "Type" or "Type[i]": the i-th active component of that type; null for the other players
         // and the player, whose members are static. No other stand-in is reached.
-        static object Target(string text, out Type type)
+        static object Target(string text, string member, out Type type)
         {
             var m = Regex.Match(text, @"^(\w+)(?:\[(\d+)\])?$");
             string name = m.Groups[1].Value;
             type = new[] { typeof(GameManager), typeof(Engine), typeof(PhotonServer), typeof(Game) }.SelectMany(t => t.Assembly.GetTypes()).FirstOrDefault(t => t.Name == name)
                 ?? throw new ArgumentException("no type " + name);
+            Reach(type, member);
             if (type == typeof(PhotonServer) || type == typeof(Engine)) return null;
             if (!typeof(Component).IsAssignableFrom(type)) throw new ArgumentException("no component or other player's part " + name);
             var t2 = type;
@@ -146,8 +157,8 @@ namespace Host
         static string Call(string path, string[] args)
         {
             int dot = path.LastIndexOf('.');
-            var target = Target(path.Substring(0, dot), out var type);
             string name = path.Substring(dot + 1);
+            var target = Target(path.Substring(0, dot), name, out var type);
             foreach (var m in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).Where(m => m.Name == name && m.IsStatic == (target == null)))
             {
                 var ps = m.GetParameters();
@@ -171,14 +182,16 @@ namespace Host
         static string Set(string path, string value)
         {
             var parts = path.Split('.');
-            object target = Target(parts[0], out var type);
+            object target = Target(parts[0], parts.ElementAtOrDefault(1), out var type);
             for (int i = 1; i < parts.Length; i++)
             {
+                Reach(type, parts[i]);
                 const BindingFlags flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
                 var field = type.GetField(parts[i], flags);
                 var property = type.GetProperty(parts[i], flags);
                 if (field == null && property == null) throw new ArgumentException("no member " + parts[i]);
                 var member_type = field?.FieldType ?? property.PropertyType;
+                Reach(member_type, parts[i]);
                 if (i == parts.Length - 1)
                 {
                     var v = Engine.Parse(value, member_type);

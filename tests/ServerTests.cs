@@ -102,7 +102,7 @@ public class ServerTests : GameTest
     [Fact]
     public void EnteringAMapSetsUpTheGuiTheSkinsAndTheGravity()
     {
-        Run("Shop.NextCharacter", "Shop.BuyOrSelectCharacter");
+        Run("click Shop", "click Next", "click BuySelect", "click Back");
         CreateServer("Moon");
         Run("PhotonServer.AddPlayer Bob", "PhotonServer.Instantiate Bob CarlNew 3 1 3 2", "wait 0.1");
         Assert.NotNull(Find<GUIManager>());

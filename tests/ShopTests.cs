@@ -38,6 +38,12 @@ public class ShopTests : GameTest
         Assert.Equal("100", Find<PlayFabLogin>().money.text);
         Run("click BuySelect");
         Assert.Equal(2, ObscuredPrefs.GetInt("CharacterNumber"));
+
+        Restart();
+        Assert.Contains("PVUELog - This is an existing account!", Run("wait 0.1"));
+        Run("click Shop", "click Next", "click BuySelect", "click Next");
+        Assert.Equal(Word("Select"), Find<Shop>().buy_select_text_character.text);
+        Assert.Equal("100", Find<PlayFabLogin>().money.text);
     }
 
     [Fact]
@@ -72,9 +78,6 @@ public class ShopTests : GameTest
         Run("wait 0.1");
         Assert.Equal("player@local", GlobalCommand.email);
         AddCoins(20);
-        Run("PlayFabLogin.ShowVirtualCurrency GO");
-        Assert.Equal("20", Find<Text>("Money").text);
-
         Assert.Contains("ShowToastMessage: " + Word("VideoNotLoaded"), Run("click Video"));
         Appodeal.LoadForTest(128);
         Run("click Video");

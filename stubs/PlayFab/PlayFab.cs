@@ -1,8 +1,11 @@
-// Stand-in for the PlayFab sign-in and economy service: accounts kept in memory by custom id,
-// inventories and one virtual currency whose balance starts at 0. A purchase is refused unless
-// the balance covers its price.
+// Stand-in for the PlayFab sign-in and economy service: accounts by custom id, each with an
+// inventory and one virtual currency whose balance starts at 0, kept in PlayFab.txt in the working
+// folder as the service keeps them between runs. A purchase is refused unless the balance covers
+// its price.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using PlayFab.ClientModels;
 
 namespace PlayFab
@@ -27,23 +30,44 @@ namespace PlayFab
             public readonly List<ItemInstance> items = new List<ItemInstance>();
         }
 
-        static readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
+        const string path = "PlayFab.txt";
+        static Dictionary<string, Account> accounts;
         static Account account;
 
         static PlayFabClientAPI()
         {
             UnityEngine.Engine.onReset += () =>
             {
-                accounts.Clear();
+                accounts = null;
                 account = null;
             };
         }
+
+        // One line an account: custom id, balance and item ids, read at the run's first sign-in.
+        static Dictionary<string, Account> Accounts
+        {
+            get
+            {
+                if (accounts != null) return accounts;
+                accounts = new Dictionary<string, Account>();
+                foreach (var line in File.Exists(path) ? File.ReadAllLines(path) : new string[0])
+                {
+                    var fields = line.Split('\t');
+                    var read = new Account { balance = int.Parse(fields[1]) };
+                    read.items.AddRange(fields[2].Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(id => new ItemInstance { ItemId = id }));
+                    accounts[fields[0]] = read;
+                }
+                return accounts;
+            }
+        }
+
+        static void Keep() => File.WriteAllLines(path, accounts.Select(a => a.Key + "\t" + a.Value.balance + "\t" + string.Join(" ", a.Value.items.Select(i => i.ItemId))));
 
         public static bool IsClientLoggedIn() => account != null;
 
         public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback)
         {
-            bool created = !accounts.ContainsKey(request.CustomId);
+            bool created = !Accounts.ContainsKey(request.CustomId);
             if (created && !request.CreateAccount)
             {
                 errorCallback(new PlayFabError { Error = PlayFabErrorCode.NotLoggedIn });
@@ -51,6 +75,7 @@ namespace PlayFab
             }
             if (created) accounts[request.CustomId] = new Account();
             account = accounts[request.CustomId];
+            Keep();
             resultCallback(new LoginResult { NewlyCreated = created });
         }
 
@@ -70,6 +95,7 @@ namespace PlayFab
             account.balance -= request.Price;
             var item = new ItemInstance { ItemId = request.ItemId };
             account.items.Add(item);
+            Keep();
             resultCallback(new PurchaseItemResult { Items = new List<ItemInstance> { item } });
         }
 
@@ -81,6 +107,7 @@ namespace PlayFab
                 return;
             }
             account.balance += request.Amount;
+            Keep();
             resultCallback(new ModifyUserVirtualCurrencyResult { Balance = account.balance, BalanceChange = request.Amount });
         }
     }
