@@ -119,6 +119,9 @@ public class ServerTests : GameTest
     public void PlayerListShowsTheRoomAndLetsTheHostKickAndHandOver()
     {
         CreateServer();
+        Run("PhotonServer.AddPlayer Ann", "PhotonServer.Instantiate Ann CarlNew 0 1 5 1", "wait 0.1");
+        Assert.DoesNotContain(Run("PhotonServer.RemovePlayer Ann", "wait 0.1"), line => line.StartsWith("Exception"));
+        Assert.DoesNotContain(Engine.Objects(), g => g.name == "Ann");
         Run("PhotonServer.AddPlayer Bob", "GUIManager.ActivePlayerListPanel");
         Assert.Equal(new[] { "[Host] " + PhotonNetwork.playerName, "Bob" }, Texts("PlayerName"));
         Assert.Equal("2/4", Find<Text>("players_count").text);

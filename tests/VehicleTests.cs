@@ -58,6 +58,14 @@ public class VehicleTests : GameTest
         Assert.True(Gui.gui_setup.free_look_panel.activeSelf);
         Assert.True(chair.sit_down_point.gameObject.activeSelf);
         Assert.Equal("0(Clone)", chair.sit_down_point.GetChild(0).name);
+
+        Run("PhotonServer.Instantiate Bob Chair 6 0 6 0", "PhotonServer.Serialize Bob Chair(Clone) false false 2 100.0 1", "wait 0.6");
+        var bobs = Engine.Live<Vehicle>().Last();
+        Assert.Equal("Bob", bobs.nickname_points[0].GetComponentInChildren<TextMesh>().text);
+        Assert.Equal("1(Clone)", bobs.sit_down_point.GetChild(0).name);
+
+        Run("click Pause", "click Exit", "wait 0.5");
+        Assert.Empty(Engine.Live<PlayerManager>());
     }
 
     [Fact]

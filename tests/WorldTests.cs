@@ -33,11 +33,7 @@ public class WorldTests : GameTest
     public void TheOwnersAnimationStateReachesRemoteCopies()
     {
         CreateServer();
-        Run("PhotonServer.AddPlayer Bob", "PhotonServer.Instantiate Bob CarlNew 0 1 10 0", "touch Joystick 150 150", "drag Joystick 150 250", "wait 0.1");
-        var stream = new PhotonStream();
-        Find<AnimSync>().OnPhotonSerializeView(stream, null);
-        stream.isWriting = false;
-        Find<AnimSync>("Bob").OnPhotonSerializeView(stream, null);
+        Run("PhotonServer.AddPlayer Bob", "PhotonServer.Instantiate Bob CarlNew 0 1 10 0", "wait 0.1", "PhotonServer.Serialize Bob Bob true true false 10.0");
         Assert.True(Find<Animator>("Bob").GetBool("Move") && Find<Animator>("Bob").GetBool("Grounded"));
         Assert.False(Find<Animator>("Bob").GetBool("Death"));
     }

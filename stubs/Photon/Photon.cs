@@ -1,5 +1,6 @@
 // Stand-in for Photon PUN classic over an in-process server: the lobby, rooms and their
-// properties, players, networked instantiation, views, RPCs and ownership. Nothing leaves this
+// properties, players, networked instantiation, views, RPCs and ownership; once LeaveRoom is
+// called, instantiation and property changes are refused. Nothing leaves this
 // process: what would be sent to other players is written to the log as "sent: ...".
 using System;
 using System.Collections.Generic;
@@ -67,6 +68,7 @@ public class Room : RoomInfo
 
     public void SetCustomProperties(Hashtable properties)
     {
+        if (PhotonNetwork.Leaving("change the room's properties")) return;
         foreach (var p in properties)
         {
             if (p.Value == null) customProperties.Remove(p.Key);
@@ -102,6 +104,15 @@ public class PhotonStream
     readonly List<object> data = new List<object>();
     int read;
 
+    public PhotonStream() { }
+
+    // What another player's phone sent: a stream to read.
+    internal PhotonStream(IEnumerable<object> values)
+    {
+        data.AddRange(values);
+        isWriting = false;
+    }
+
     public bool isWriting { get; set; } = true;
 
     public void SendNext(object obj) => data.Add(obj);
@@ -119,7 +130,7 @@ public class PhotonTransformView : UnityEngine.MonoBehaviour { }
 public class PhotonView : UnityEngine.MonoBehaviour
 {
     public int viewID;
-    internal int owner_id;
+    internal int owner_id, creator_id;
     internal object[] instantiation_data;
 
     public object[] instantiationData => instantiation_data;
@@ -162,7 +173,7 @@ public static class PhotonNetwork
     public static PhotonLogLevel logLevel;
     internal static readonly List<Room> rooms = new List<Room>();
     internal static Room current;
-    static bool connected;
+    static bool connected, leaving;
     static int next_view;
 
     static PhotonNetwork()
@@ -171,7 +182,7 @@ public static class PhotonNetwork
         {
             rooms.Clear();
             current = null;
-            connected = insideLobby = false;
+            connected = insideLobby = leaving = false;
             player = new PhotonPlayer(-1, "");
             next_view = 0;
         };
@@ -188,6 +199,13 @@ public static class PhotonNetwork
 
     internal static void Sent(string what) => Engine.log.Add("sent: " + what);
     internal static PhotonPlayer Find(int id) => current?.players.FirstOrDefault(p => p.ID == id);
+
+    // Once LeaveRoom is called, the room takes no more objects or property changes.
+    internal static bool Leaving(string what)
+    {
+        if (leaving) Debug.LogError("Can't " + what + ": the client is leaving the room.");
+        return leaving;
+    }
 
     public static bool ConnectUsingSettings(string gameVersion)
     {
@@ -257,6 +275,7 @@ public static class PhotonNetwork
     {
         if (current == null) return false;
         Sent("Leave " + current.name);
+        leaving = true;
         Engine.Later(() =>
         {
             Leave();
@@ -267,6 +286,7 @@ public static class PhotonNetwork
 
     static void Leave()
     {
+        leaving = false;
         current.players.Remove(player);
         if (current.players.Count == 0) rooms.Remove(current);
         else if (current.master == player) current.master = current.players[0];
@@ -279,12 +299,14 @@ public static class PhotonNetwork
 
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
     {
+        if (Leaving("instantiate " + prefabName)) return null;
         Sent("Instantiate " + prefabName);
         return Spawn(prefabName, position, rotation, player.ID, data);
     }
 
     public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
     {
+        if (Leaving("instantiate " + prefabName)) return null;
         if (!isMasterClient)
         {
             Debug.LogError("Failed to InstantiateSceneObject prefab: " + prefabName + ". Client should be the MasterClient.");
@@ -307,7 +329,7 @@ public static class PhotonNetwork
             foreach (var view in g.GetComponentsInChildren<PhotonView>(true))
             {
                 view.viewID = ++next_view;
-                view.owner_id = owner;
+                view.owner_id = view.creator_id = owner;
                 view.instantiation_data = data;
             }
         });

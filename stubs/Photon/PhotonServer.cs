@@ -1,5 +1,6 @@
 // Stand-in only, for the other players' phones: rooms they host, players who join and leave the
-// current room, objects they own and RPCs they send. The host and the tests reach them here.
+// current room, objects they own, RPCs they send and their objects' state. The host and the tests reach them here.
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
@@ -27,6 +28,13 @@ public static class PhotonServer
         var player = room.players.First(p => p.name == name);
         room.players.Remove(player);
         if (room.master == player) room.master = room.players.FirstOrDefault();
+        // Rooms made with default options take a leaving player's instantiated objects with them,
+        // before this phone's next frame.
+        foreach (var g in Engine.Objects().Where(g => g.GetComponent<PhotonView>()?.creator_id == player.ID).ToList())
+        {
+            g.SetActive(false);
+            Object.Destroy(g);
+        }
         Engine.Broadcast("OnPhotonPlayerDisconnected", player);
     }
 
@@ -42,6 +50,16 @@ public static class PhotonServer
         var m = view.gameObject.GetComponents<MonoBehaviour>().Select(c => Engine.Method(c.GetType(), method)).First(i => i != null);
         var types = m.GetParameters().Select(p => p.ParameterType).Where(t => t != typeof(PhotonMessageInfo)).ToArray();
         view.Receive(method, args.Select((a, i) => Engine.Parse(a, types[i])).ToArray(), Player(player));
+    }
+
+    // That player's state of the object of that name, read by its components' OnPhotonSerializeView
+    // in order; true/false is a bool, a number with a point a float, any other number an int.
+    public static void Serialize(string player, string target, params string[] values)
+    {
+        var view = Engine.Live<PhotonView>().OrderBy(v => v.owner_id != Player(player).ID).First(v => v.name == target);
+        var stream = new PhotonStream(values.Select(v => v == "true" || v == "false" ? bool.Parse(v) : v.Contains('.') ? float.Parse(v, CultureInfo.InvariantCulture) : (object)int.Parse(v)));
+        var info = new PhotonMessageInfo { sender = Player(player), photonView = view };
+        foreach (var c in view.gameObject.GetComponents<MonoBehaviour>()) Engine.Call(c, "OnPhotonSerializeView", stream, info);
     }
 
     public static void Disconnect() => PhotonNetwork.Disconnect();
