@@ -77,7 +77,7 @@ namespace Host
             var trigger = Go("Trigger", mine.transform, true, new Vector3(0f, 0.25f, 0f));
             trigger.tag = "Prop";
             trigger.Add<BoxCollider>(c => { c.isTrigger = true; c.size = new Vector3(1.4f, 0.3f, 1.4f); });
-            var door = PropPrefab("Door", Prop.PropType.Default, new Vector3(2f, 2f, 0.2f), "Mechanism");
+            var door = PropPrefab("Prop_Door", Prop.PropType.Default, new Vector3(2f, 2f, 0.2f), "Mechanism");
             door.is_kinematic = door.GetComponent<Rigidbody>().isKinematic = true;
             door.gameObject.AddComponent<Animator>();
             door.gameObject.AddComponent<Mechanism>();
@@ -281,13 +281,13 @@ namespace Host
             };
 
             var weapons = setup.weapons_panel = Go("weapons_panel", g, false);
-            for (int i = 0; i < weapon_names.Length; i++) Btn(weapons, weapon_names[i], manager, "SetWeapon", i);
+            for (int i = 0; i < weapon_names.Length; i++) Btn(weapons, weapon_names[i], manager, "SetWeapon", i).onClick.AddPersistentListener(manager, "ActiveWeaponsPanel");
 
             var tool = setup.tool_menu = Go("tool_menu", g, false);
             var tabs = Go("Tabs", tool);
             var category = tool.AddComponent<CategoryChange>();
             string[] names = { "Props", "Vehicles", "Mechanisms", "Packs", "Saves" };
-            string[][] spawn = { new[] { "Prop_Box", "Prop_Barrel", "Prop_Mine" }, new[] { "Car", "Aeroplane", "Helicopter", "SpaceShip", "Chair" }, new[] { "Door" }, new string[0], new string[0] };
+            string[][] spawn = { new[] { "Prop_Box", "Prop_Barrel", "Prop_Mine" }, new[] { "Car", "Aeroplane", "Helicopter", "SpaceShip", "Chair" }, new[] { "Prop_Door" }, new string[0], new string[0] };
             category.category = names.Select((n, i) => Go(n + "Panel", tool, i == 0)).ToArray();
             for (int i = 0; i < names.Length; i++)
             {
@@ -464,7 +464,7 @@ namespace Host
             settings.shadow_toogle = Bind(Ui<Toggle>(settings_panel, "Shadows"), settings, "ActiveShadow");
             settings.screen_shot_toogle = Bind(Ui<Toggle>(settings_panel, "ScreenShot"), settings, "ActiveSceenShot");
             foreach (var control in settings_panel.GetComponentsInChildren<Selectable>(true)) Label(control.gameObject, control.name).gameObject.AddComponent<LocalizationText>();
-            Btn(settings_panel, "Default", settings, "DefaultSettings");
+            LabelOf(Btn(settings_panel, "Default", settings, "DefaultSettings")).gameObject.AddComponent<LocalizationText>();
             Btn(settings_panel, "Close", settings_panel, "SetActive", false);
             settings.fps_meter = Go("FpsText", m, false);
             settings.fps_meter.AddComponent<Text>();

@@ -37,6 +37,13 @@ public abstract class GameTest : IDisposable
         return output;
     }
 
+    // Joins a free Desert room that another phone's player "Host" hosts.
+    protected void JoinHostedRoom()
+    {
+        PhotonServer.AddRoom("Hosted", "Desert", 0, 4, 1, "", false);
+        Run("click Play", "wait 0.1", "type FindName Hosted", "click FindButton", "wait 0.5");
+    }
+
     public void Dispose()
     {
         Directory.SetCurrentDirectory(Path.GetTempPath());

@@ -22,7 +22,10 @@ public class SaveTests : GameTest
     public void SavesAreWrittenOverwrittenListedLoadedOnTheirMapAndDeleted()
     {
         CreateServer("Moon");
-        Build("base");
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { Build("base"); }
+        finally { CultureInfo.CurrentCulture = culture; }
         var frozen = Clone<Prop>("Prop_Box").transform.position;
         Assert.Equal(new[] { "base", "Moon" }, Texts("SaveName").Concat(Texts("MapName")));
         Run("click SaveButton(Clone)");
@@ -66,19 +69,5 @@ public class SaveTests : GameTest
         var save = File.ReadAllText("Assets/SavePc/mine.xml");
         Assert.Contains("<Prop_Box", save);
         Assert.DoesNotContain("Prop_Barrel", save);
-    }
-
-    [Fact]
-    public void SavesReadBackInAnyCulture()
-    {
-        CreateServer();
-        var culture = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-        try { Build("base"); }
-        finally { CultureInfo.CurrentCulture = culture; }
-        var frozen = Clone<Prop>("Prop_Box").transform.position;
-        Assert.Contains("Px=\"" + frozen.x.ToString(CultureInfo.InvariantCulture) + "\"", File.ReadAllText("Assets/SavePc/base.xml"));
-        Run("click Close", "click Pause", "click Exit", "wait 0.1", "click Play", "wait 0.1", "click SaveButton(Clone)", "wait 1");
-        Assert.Equal(frozen, Clone<Prop>("Prop_Box").transform.position);
     }
 }

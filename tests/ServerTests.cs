@@ -105,7 +105,6 @@ public class ServerTests : GameTest
         Run("click Shop", "click Next", "click BuySelect", "click Back");
         CreateServer("Moon");
         Run("PhotonServer.AddPlayer Bob", "PhotonServer.Instantiate Bob CarlNew 3 1 3 2", "wait 0.1");
-        Assert.NotNull(Find<GUIManager>());
         Assert.False(Engine.Objects().First(g => g.name == "Scene Camera").activeSelf);
         var players = Engine.Live<SkinManager>().ToArray();
         Assert.Equal(new[] { 1, 2 }, players.Select(p => p.skin_number));

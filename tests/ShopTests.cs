@@ -60,7 +60,6 @@ public class ShopTests : GameTest
         Assert.Equal("0", Find<PlayFabLogin>().money.text);
 
         Restart();
-        PlayerPrefs.SetInt("Pack1", 1);
         Run("click Shop");
         Assert.Equal(Word("Purchased"), Find<Shop>().packs[0].buy_select_text.text);
         Run("click Back");

@@ -71,8 +71,7 @@ public class VehicleTests : GameTest
     [Fact]
     public void ADriverTakesOwnershipOfAnothersVehicleInFreeMode()
     {
-        PhotonServer.AddRoom("Hosted", "Desert", 0, 4, 1, "", false);
-        Run("click Play", "wait 0.1", "type FindName Hosted", "click FindButton", "wait 0.5");
+        JoinHostedRoom();
         Run("PhotonServer.Instantiate Host Car 0 0 4 0", "wait 0.5", "aim Car(Clone)", "wait 0.3");
         Assert.Contains("sent: RequestOwnership of Car(Clone)", Run("click SitDown"));
         Run("wait 0.1");

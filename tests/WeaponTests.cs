@@ -12,7 +12,8 @@ public class WeaponTests : GameTest
     public void WeaponsSwitchShowTheirIconAimAndSniperZoom()
     {
         CreateServer();
-        Run("GUIManager.SetWeapon 2");
+        Run("click Weapons", "click Rifle");
+        Assert.False(Gui.gui_setup.weapons_panel.activeSelf);
         var weapons = Find<WeaponManager>();
         Assert.Equal("Rifle", Gui.weapon_select.weapon_main_image.sprite.name);
         Assert.True(Gui.main_aim.activeSelf && !Gui.gui_setup.sniper_button.activeSelf);

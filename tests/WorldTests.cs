@@ -60,6 +60,8 @@ public class WorldTests : GameTest
         Run("aim Prop_Box(Clone)", "click Delete", "wait 0.1");
         Assert.Equal(0, Count("Prop_Box(Clone)"));
         Assert.Equal(0, RoomProperties.GetPropsCount());
+        Run("GUIManager.SpawnObject Prop_Door", "wait 0.5", "aim Prop_Door(Clone)", "click Delete", "wait 0.1");
+        Assert.Equal((0, 0), (RoomProperties.GetPropsCount(), RoomProperties.GetVehiclesCount()));
 
         output = Run("GUIManager.SpawnObject Car", "wait 0.5", "GUIManager.SpawnObject Chair", "wait 0.5");
         Assert.Contains("ShowToastMessage: " + Localization.Instance.GetWord("MaxVehiclesMessage"), output);
@@ -70,8 +72,7 @@ public class WorldTests : GameTest
     [Fact]
     public void OthersObjectsFollowTheModesOwnershipRules()
     {
-        PhotonServer.AddRoom("Hosted", "Desert", 0, 4, 1, "", false);
-        Run("click Play", "wait 0.1", "type FindName Hosted", "click FindButton", "wait 0.5");
+        JoinHostedRoom();
         Assert.Contains("sent: RPC SpawnObjectMaster(Prop_Box, (0.00, 1.00, 4.00)) to MasterClient on GameManager", Run("GUIManager.SpawnObject Prop_Box"));
         Run("PhotonServer.Instantiate Host Prop_Box 0 0.5 4 0", "wait 0.5");
         Assert.Contains("sent: RPC Remove() to Others on Prop_Box(Clone)", Run("aim Prop_Box(Clone)", "click Delete"));
@@ -90,7 +91,7 @@ public class WorldTests : GameTest
         CreateServer();
         Run("PhotonServer.AddPlayer Bob", "PhotonServer.Instantiate Bob CarlNew 0 1 6 1", "wait 0.5", "aim Bob", "wait 0.3");
         Assert.Equal("Bob", Find<GUIManager>().ray_info_text.text);
-        Run("GUIManager.SpawnObject Door", "wait 0.5", "aim Door(Clone)", "wait 0.3");
+        Run("GUIManager.SpawnObject Prop_Door", "wait 0.5", "aim Prop_Door(Clone)", "wait 0.3");
         Assert.True(Find<GUIManager>().action_button.activeSelf);
         Assert.False(Find<GUIManager>().sit_down_button.activeSelf);
     }
@@ -135,8 +136,7 @@ public class WorldTests : GameTest
         Assert.False(box.local_take);
 
         Restart();
-        PhotonServer.AddRoom("Hosted", "Desert", 0, 4, 1, "", false);
-        Run("click Play", "wait 0.1", "type FindName Hosted", "click FindButton", "wait 0.5");
+        JoinHostedRoom();
         Run("PhotonServer.Instantiate Host Prop_Box 0 0.5 4 0", "wait 0.5", "aim Prop_Box(Clone)");
         Assert.Contains("sent: RequestOwnership of Prop_Box(Clone)", Run("press Fire"));
         Run("wait 0.1");
@@ -147,17 +147,17 @@ public class WorldTests : GameTest
     public void MechanismsOpenAndCloseByTheModesRules()
     {
         CreateServer("Desert", "click Private");
-        Run("GUIManager.SpawnObject Door", "wait 0.5", "aim Door(Clone)", "click Action");
-        var door = Find<Mechanism>("Door(Clone)");
+        Run("GUIManager.SpawnObject Prop_Door", "wait 0.5", "aim Prop_Door(Clone)", "click Action");
+        var door = Find<Mechanism>("Prop_Door(Clone)");
         Assert.True(door.GetComponent<Animator>().GetBool("Open"));
         Run("click Action");
         Assert.False(door.GetComponent<Animator>().GetBool("Open"));
 
         Object.Destroy(door.gameObject);
-        Run("PhotonServer.AddPlayer Bob", "PhotonServer.Instantiate Bob Door 0 1 4 0", "wait 0.5", "aim Door(Clone)");
+        Run("PhotonServer.AddPlayer Bob", "PhotonServer.Instantiate Bob Prop_Door 0 1 4 0", "wait 0.5", "aim Prop_Door(Clone)");
         Assert.Contains("chat: " + Localization.Instance.GetWord("ObjectNotMy"), Run("click Action"));
         PhotonNetwork.room.customProperties["GameMode"] = 0;
-        Assert.Contains("sent: RPC DoActionOwner() to Others on Door(Clone)", Run("click Action"));
+        Assert.Contains("sent: RPC DoActionOwner() to Others on Prop_Door(Clone)", Run("click Action"));
     }
 
     [Fact]

@@ -119,11 +119,7 @@ public class PhotonStream
     public object ReceiveNext() => data[read++];
 }
 
-public class PhotonMessageInfo
-{
-    public PhotonPlayer sender;
-    public PhotonView photonView;
-}
+public class PhotonMessageInfo { }
 
 public class PhotonTransformView : UnityEngine.MonoBehaviour { }
 
@@ -148,7 +144,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 
     internal void Receive(string methodName, object[] parameters, PhotonPlayer sender)
     {
-        var info = new PhotonMessageInfo { sender = sender, photonView = this };
+        var info = new PhotonMessageInfo();
         bool found = false;
         foreach (var c in gameObject.GetComponents<UnityEngine.MonoBehaviour>())
         {

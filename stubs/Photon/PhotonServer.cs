@@ -58,8 +58,7 @@ public static class PhotonServer
     {
         var view = Engine.Live<PhotonView>().OrderBy(v => v.owner_id != Player(player).ID).First(v => v.name == target);
         var stream = new PhotonStream(values.Select(v => v == "true" || v == "false" ? bool.Parse(v) : v.Contains('.') ? float.Parse(v, CultureInfo.InvariantCulture) : (object)int.Parse(v)));
-        var info = new PhotonMessageInfo { sender = Player(player), photonView = view };
-        foreach (var c in view.gameObject.GetComponents<MonoBehaviour>()) Engine.Call(c, "OnPhotonSerializeView", stream, info);
+        foreach (var c in view.gameObject.GetComponents<MonoBehaviour>()) Engine.Call(c, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
     }
 
     public static void Disconnect() => PhotonNetwork.Disconnect();

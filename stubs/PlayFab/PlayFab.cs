@@ -93,10 +93,9 @@ namespace PlayFab
                 return;
             }
             account.balance -= request.Price;
-            var item = new ItemInstance { ItemId = request.ItemId };
-            account.items.Add(item);
+            account.items.Add(new ItemInstance { ItemId = request.ItemId });
             Keep();
-            resultCallback(new PurchaseItemResult { Items = new List<ItemInstance> { item } });
+            resultCallback(new PurchaseItemResult());
         }
 
         public static void AddUserVirtualCurrency(AddUserVirtualCurrencyRequest request, Action<ModifyUserVirtualCurrencyResult> resultCallback, Action<PlayFabError> errorCallback)
@@ -108,7 +107,7 @@ namespace PlayFab
             }
             account.balance += request.Amount;
             Keep();
-            resultCallback(new ModifyUserVirtualCurrencyResult { Balance = account.balance, BalanceChange = request.Amount });
+            resultCallback(new ModifyUserVirtualCurrencyResult { Balance = account.balance });
         }
     }
 }
@@ -144,10 +143,7 @@ namespace PlayFab.ClientModels
         public int Price;
     }
 
-    public class PurchaseItemResult
-    {
-        public List<ItemInstance> Items;
-    }
+    public class PurchaseItemResult { }
 
     public class AddUserVirtualCurrencyRequest
     {
@@ -157,7 +153,7 @@ namespace PlayFab.ClientModels
 
     public class ModifyUserVirtualCurrencyResult
     {
-        public int Balance, BalanceChange;
+        public int Balance;
     }
 }
 
