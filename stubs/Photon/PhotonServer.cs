@@ -56,7 +56,8 @@ public static class PhotonServer
     // in order; true/false is a bool, a number with a point a float, any other number an int.
     public static void Serialize(string player, string target, params string[] values)
     {
-        var view = Engine.Live<PhotonView>().OrderBy(v => v.owner_id != Player(player).ID).First(v => v.name == target);
+        int id = Player(player).ID;
+        var view = Engine.Live<PhotonView>().OrderBy(v => v.owner_id != id).First(v => v.name == target);
         var stream = new PhotonStream(values.Select(v => v == "true" || v == "false" ? bool.Parse(v) : v.Contains('.') ? float.Parse(v, CultureInfo.InvariantCulture) : (object)int.Parse(v)));
         foreach (var c in view.gameObject.GetComponents<MonoBehaviour>()) Engine.Call(c, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
     }

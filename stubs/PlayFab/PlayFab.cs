@@ -73,9 +73,12 @@ namespace PlayFab
                 errorCallback(new PlayFabError { Error = PlayFabErrorCode.NotLoggedIn });
                 return;
             }
-            if (created) accounts[request.CustomId] = new Account();
+            if (created)
+            {
+                accounts[request.CustomId] = new Account();
+                Keep();
+            }
             account = accounts[request.CustomId];
-            Keep();
             resultCallback(new LoginResult { NewlyCreated = created });
         }
 
