@@ -463,8 +463,8 @@ namespace Host
             settings.fps_meter_toogle = Bind(Ui<Toggle>(settings_panel, "FpsMeter"), settings, "ActiveFpsMeter");
             settings.shadow_toogle = Bind(Ui<Toggle>(settings_panel, "Shadows"), settings, "ActiveShadow");
             settings.screen_shot_toogle = Bind(Ui<Toggle>(settings_panel, "ScreenShot"), settings, "ActiveSceenShot");
-            foreach (var control in settings_panel.GetComponentsInChildren<Selectable>(true)) Label(control.gameObject, control.name).gameObject.AddComponent<LocalizationText>();
-            LabelOf(Btn(settings_panel, "Default", settings, "DefaultSettings")).gameObject.AddComponent<LocalizationText>();
+            foreach (var control in settings_panel.GetComponentsInChildren<Selectable>(true)) Label(control.gameObject, control.name);
+            Btn(settings_panel, "Default", settings, "DefaultSettings");
             Btn(settings_panel, "Close", settings_panel, "SetActive", false);
             settings.fps_meter = Go("FpsText", m, false);
             settings.fps_meter.AddComponent<Text>();
@@ -473,7 +473,7 @@ namespace Host
             shot.AddComponent<Image>();
             shot.AddComponent<Button>().onClick.AddPersistentListener(shot.AddComponent<ScreenShoot>(), "TakeScreenShot");
 
-            var keys = new HashSet<string> { "Play", "Shop", "Settings", "Quit", "Connecting", "CreateServer", "FindServer", "Saves" };
+            var keys = new HashSet<string> { "Play", "Shop", "Settings", "Quit", "Connecting", "CreateServer", "FindServer", "Saves", "Graphics", "Sensitivity", "ViewDistance", "FpsMeter", "Shadows", "ScreenShot", "Default" };
             localization.translate_text = m.GetComponentsInChildren<Text>(true).Where(t => keys.Contains(t.name)).ToArray();
         }
 

@@ -26,22 +26,23 @@ public class MenuTests : GameTest
         Assert.Equal(ru ? "Играть" : "Play", Find<Text>("Play").text);
         Assert.Equal(ru ? "ru" : "en", Find<Image>("Language").sprite.name);
         Assert.Equal(ru, Find<LocalizationHelper>().vk_icon.activeSelf);
+        Assert.Equal(ru ? "Тени" : "Shadows", Find<Text>("Shadows").text);
+        Assert.Equal(ru ? "По умолчанию" : "Default", Find<Text>("Default").text);
     }
 
     [Fact]
     public void LanguageSwitchesEveryTextFlagAndVkAndIsKept()
     {
-        Run("click Language", "click Settings");
+        Run("click Settings", "click Language");
         var first = Find<Localization>().language;
         AssertLanguage(first);
-        Assert.Equal(first == Localization.LangType.ru ? "Тени" : "Shadows", Find<Text>("Shadows").text);
-        Assert.Equal(first == Localization.LangType.ru ? "По умолчанию" : "Default", Find<Text>("Default").text);
         Run("click Language");
         var second = Find<Localization>().language;
         Assert.NotEqual(first, second);
         AssertLanguage(second);
 
         Restart();
+        Run("click Settings");
         AssertLanguage(second);
 
         Run("Localization.CreateFileTranslation");
