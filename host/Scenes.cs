@@ -367,7 +367,7 @@ namespace Host
             helper.vk_icon = Btn(main, "VK", menu, "OpenVk", active: false).gameObject;
             helper.image = Btn(main, "Language", helper, "NextLanguage").image;
             helper.country_images = new[] { new Sprite { name = "ru" }, new Sprite { name = "en" } };
-            nick.nick_name = Field(main, "NickName", nick, "SetName", false);
+            nick.nick_name = Field(main, "NickName", nick, "SetName");
             login.money = Label(main, "Money", "0");
             login.load_panel = Go("LoadPanel", m, false);
             menu.connect = Go("Connect", m, false);

@@ -71,6 +71,7 @@ public class GraviGun : Photon.MonoBehaviour {
 
     private void GetObject()
     {
+        if (take_process) return;
         Ray ray = new Ray(camera.transform.position, camera.transform.forward);
         RaycastHit hit;
 
@@ -82,7 +83,7 @@ public class GraviGun : Photon.MonoBehaviour {
                 if (current_prop == null) return;
                 if (RoomProperties.GetGameMode() == RoomProperties.GameMode.Building_Free)
                 {
-                    if (!current_prop.CanGet() && !take_process) return;
+                    if (!current_prop.CanGet()) return;
                 }
                 else
                 {
@@ -159,6 +160,11 @@ public class GraviGun : Photon.MonoBehaviour {
     private void DropObject()
     {
         if (!take) return;
+        if (!current_rigidbody)
+        {
+            ExtraDrop();
+            return;
+        }
 
         gui_manager.ActivePhysicGunButtons(false);
 
@@ -184,6 +190,11 @@ public class GraviGun : Photon.MonoBehaviour {
     public void FreezeObject()
     {
         if (!take) return;
+        if (!current_rigidbody)
+        {
+            ExtraDrop();
+            return;
+        }
         rotation = false;
         take = false;
         current_rigidbody.transform.parent = null;

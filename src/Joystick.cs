@@ -126,7 +126,7 @@ public class Joystick : MonoBehaviour,IPointerDownHandler, IPointerUpHandler, ID
         joydelta = Vector3.zero;
         lastDelta = Vector3.zero;
         touch = false;
-        startpos = Vector3.zero;
+        startpos = transform.position;
     }
 
   

@@ -18,6 +18,7 @@ public class NickName : MonoBehaviour
         {
             string randomName = "Player"+ Random.Range(0, 10000);
             PlayerPrefs.SetString("NameTest", randomName);
+            PhotonNetwork.playerName = randomName;
             nick_name.text = randomName;
         }
     }

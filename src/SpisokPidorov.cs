@@ -58,18 +58,18 @@ public class SpisokPidorov : Photon.MonoBehaviour
     }
 
     [PunRPC]
-    void VignatPidora(string player_name)
+    void VignatPidora(string player_name, PhotonMessageInfo info)
     {
-        if(PhotonNetwork.playerName == player_name)
+        if(PhotonNetwork.playerName == player_name && info.sender.isMasterClient)
         {
             StartCoroutine(NachatVigonatPidora());
         }
     }
 
     [PunRPC]
-    void ChangeGlavnuy(string player_name)
+    void ChangeGlavnuy(string player_name, PhotonMessageInfo info)
     {
-        if (PhotonNetwork.playerName == player_name)
+        if (PhotonNetwork.playerName == player_name && info.sender.isMasterClient)
         {
             PhotonNetwork.SetMasterClient(PhotonNetwork.player);
         }

@@ -129,10 +129,12 @@ public class ServerTests : GameTest
         Assert.Contains("sent: RPC VignatPidora(Bob) to Others on GameManager", Run("click Kick"));
         Assert.Contains("sent: SetMasterClient Bob", Run("Engine.ApplicationPause true"));
         Assert.False(PhotonNetwork.isMasterClient);
+        Run("PhotonServer.AddPlayer Cy", "PhotonServer.Rpc Cy GameManager ChangeGlavnuy " + PhotonNetwork.playerName, "PhotonServer.Rpc Cy GameManager VignatPidora " + PhotonNetwork.playerName);
+        Assert.False(PhotonNetwork.isMasterClient || Find<GUIManager>().vignat_text_panel.activeSelf);
         Run("PhotonServer.Rpc Bob GameManager ChangeGlavnuy " + PhotonNetwork.playerName);
         Assert.True(PhotonNetwork.isMasterClient);
 
-        Run("PhotonServer.Rpc Bob GameManager VignatPidora " + PhotonNetwork.playerName);
+        Run("PhotonServer.RemovePlayer Cy", "Engine.ApplicationPause true", "PhotonServer.Rpc Bob GameManager VignatPidora " + PhotonNetwork.playerName);
         Assert.True(Find<GUIManager>().vignat_text_panel.activeSelf);
         Run("wait 1");
         Assert.Equal("MainMenu", Application.loadedLevelName);

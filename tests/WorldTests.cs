@@ -27,6 +27,11 @@ public class WorldTests : GameTest
         Run("wait 0.2", "release TouchPad 100 100");
         Assert.Equal(27f, Player.eulerAngles.y, 1);
         Assert.Equal(360f - 27f, Find<PlayerManager>().camera.localEulerAngles.x, 1);
+
+        Run("Joystick.Reset", "touch Joystick 150 150", "drag Joystick 150 250");
+        Assert.Equal(Vector3.forward, Find<Joystick>().joydelta);
+        Run("release Joystick 150 250");
+        Assert.Equal(new Vector3(150f, 150f, 0f), Find<Joystick>().joy_model.transform.position);
     }
 
     [Fact]
@@ -137,10 +142,16 @@ public class WorldTests : GameTest
 
         Restart();
         JoinHostedRoom();
-        Run("PhotonServer.Instantiate Host Prop_Box 0 0.5 4 0", "wait 0.5", "aim Prop_Box(Clone)");
+        Run("PhotonServer.Instantiate Host Prop_Box 0 0.5 4 0", "PhotonServer.Instantiate Host Prop_Box 3 0.5 4 0", "wait 0.5", "aim Prop_Box(Clone)");
         Assert.Contains("sent: RequestOwnership of Prop_Box(Clone)", Run("press Fire"));
-        Run("wait 0.1");
-        Assert.True(Find<Prop>("Prop_Box(Clone)").local_take && Find<Prop>("Prop_Box(Clone)").photonView.isMine);
+        // A second Fire while the first box is on its way hits a box that someone holds.
+        Prop asked = Engine.Live<Prop>().First(), held = Engine.Live<Prop>().Last();
+        held.take = true;
+        held.transform.position = asked.transform.position;
+        asked.transform.position = new Vector3(-3f, 0.5f, 4f);
+        Run("press Fire", "wait 0.1");
+        Assert.True(asked.local_take && asked.photonView.isMine);
+        Assert.False(held.local_take || held.photonView.isMine);
     }
 
     [Fact]

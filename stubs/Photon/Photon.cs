@@ -119,7 +119,10 @@ public class PhotonStream
     public object ReceiveNext() => data[read++];
 }
 
-public class PhotonMessageInfo { }
+public class PhotonMessageInfo
+{
+    public PhotonPlayer sender;
+}
 
 public class PhotonTransformView : UnityEngine.MonoBehaviour { }
 
@@ -144,7 +147,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 
     internal void Receive(string methodName, object[] parameters, PhotonPlayer sender)
     {
-        var info = new PhotonMessageInfo();
+        var info = new PhotonMessageInfo { sender = sender };
         bool found = false;
         foreach (var c in gameObject.GetComponents<UnityEngine.MonoBehaviour>())
         {
