@@ -27,8 +27,7 @@ public class GlobalCommand : MonoBehaviour {
         {
             AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-            message_toast = message;
-            currentActivity.Call("runOnUiThread", new AndroidJavaRunnable(ShowToast));
+            currentActivity.Call("runOnUiThread", new AndroidJavaRunnable(() => { message_toast = message; ShowToast(); }));
         }
         else
         {

@@ -38,6 +38,11 @@ public class GraviPushka : MonoBehaviour {
         PointTransform.name = "BuldingTranform";
         mask = LayerMask.GetMask("Object");
     }
+
+    void OnDestroy()
+    {
+        if (PointTransform != null) Destroy(PointTransform.gameObject);
+    }
  
     void Update()
     {

@@ -43,7 +43,7 @@ public class Rocket : MonoBehaviour
             rigidbody.angularVelocity += transform.right * 0.0001f;
         }
 
-        if (type == RocketType.Grenade)
+        if (type == RocketType.Grenade && !explode && rigidbody.velocity != Vector3.zero)
         {
             // The grenade's rotation faces its velocity.
             rigidbody.rotation = Quaternion.LookRotation(rigidbody.velocity);

@@ -144,7 +144,7 @@ public class SaveAndLoad : MonoBehaviour
         reader.XmlResolver = null;
         XmlDocument doc = new XmlDocument();
 
-        doc.Load(reader);
+        using (reader) doc.Load(reader);
 
         XmlNode root = doc.DocumentElement;
 
@@ -214,7 +214,6 @@ public class SaveAndLoad : MonoBehaviour
                 }
             }
         }
-        reader.Close();
     }
 
     string GetCurrentName(string name)

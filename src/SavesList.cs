@@ -70,11 +70,10 @@ public class SavesList : MonoBehaviour
             textReader.XmlResolver = null;
             XmlDocument xmlDocument = new XmlDocument();
 
-            xmlDocument.Load(textReader);
+            using (textReader) xmlDocument.Load(textReader);
             XmlNode xmlNode = xmlDocument.DocumentElement;
 
             load_button.map = xmlNode.Name;
-            textReader.Close();
 
             buttons.Add(button_instantiate);
         }

@@ -41,6 +41,7 @@ public class ScreenShoot : MonoBehaviour
             RenderTexture.active = null; 
             Destroy(renderTexture);
             byte[] bytes = screenShot.EncodeToPNG();
+            Destroy(screenShot);
             string filename = ScreenShotName(resWidth, resHeight);
             File.WriteAllBytes(filename, bytes);
             takeHiResShot = false;

@@ -132,7 +132,8 @@ public class ServerList : MonoBehaviour {
 
     public void SetMaxProps(string text)
     {
-        int new_text_parse = int.Parse(text);
+        int new_text_parse;
+        if (!int.TryParse(text, out new_text_parse)) return;
         if (new_text_parse > max_props)
         {
             server_create_setup.max_props_input_field.text = max_props.ToString();
@@ -151,7 +152,8 @@ public class ServerList : MonoBehaviour {
 
     public void SetMaxVehicles(string text)
     {
-        int new_text_parse = int.Parse(text);
+        int new_text_parse;
+        if (!int.TryParse(text, out new_text_parse)) return;
         if (new_text_parse > max_vehicles)
         {
             server_create_setup.max_vehicles_input_field.text = max_vehicles.ToString();

@@ -51,7 +51,7 @@ public class Shop : MonoBehaviour
         
         if (play_fab_login.inventory_items.Contains(characters[character_number].ItemId))
         {
-            buy_select_text_character.text = Localization.Instance.GetWord("Select");
+            buy_select_text_character.text = Localization.Instance.GetWord(ObscuredPrefs.GetInt("CharacterNumber") == characters[character_number].number_skin ? "Selected" : "Select");
             
             if (price_panel_character.activeSelf)
             {
@@ -273,7 +273,7 @@ public class Shop : MonoBehaviour
         public Text price_text;
     }
     
-    private void OnDisable()
+    private void OnDestroy()
     {
         PlayFabLogin.OnChanged -= OnUpdateInventory;
     }

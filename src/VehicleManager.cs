@@ -224,6 +224,7 @@ public class VehicleManager : Photon.MonoBehaviour {
         gui_manager.OnPlayerDeath();
         SwitchOffCameras();
         player_in_car = false;
+        cur_vehicle = null;
         game_manager.Death();
     }
 }
