@@ -23,9 +23,7 @@ public class ButtonGroup : MonoBehaviour {
         {
             foreach (var button in buttons)
             {
-                Text text = null;
-                text = button.GetComponentInChildren<Text>();
-                texts.Add(text);
+                texts.Add(button.GetComponentInChildren<Text>());
             }
         }
 

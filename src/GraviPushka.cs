@@ -131,7 +131,6 @@ public class GraviPushka : MonoBehaviour {
                PointTransform.position = Vector3.Lerp(PointTransform.position,transform.position + transform.forward * distance, Time.deltaTime *8);
                if (!rotation)
                {
-                        var temp = PointTransform.transform.InverseTransformDirection(Vector3.up).normalized;        
                 }
             }
         }

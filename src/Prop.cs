@@ -166,7 +166,7 @@ public class Prop : Photon.MonoBehaviour
     /// </summary>
     private void ExplodeDamage()
     {
-        GameObject effect = Instantiate(explode_setup.explosion_particle.gameObject, transform.position, Quaternion.identity) as GameObject;
+        Instantiate(explode_setup.explosion_particle.gameObject, transform.position, Quaternion.identity);
 
         Collider[] colliders = Physics.OverlapSphere(transform.position, explode_setup.radius);
 

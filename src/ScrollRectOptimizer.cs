@@ -66,7 +66,7 @@ public class ScrollRectOptimizer : MonoBehaviour
 
         if (pages > 1)
         {
-            button_instantiate = Instantiate(switch_button_prefab) as GameObject;
+            button_instantiate = Instantiate(switch_button_prefab);
             button_instantiate.transform.SetParent(button_parent);
             button_instantiate.transform.localScale = new Vector3(1f, 1f, 1f);
             button_instantiate.transform.localPosition = new Vector3(0, 0, 0);
@@ -79,7 +79,7 @@ public class ScrollRectOptimizer : MonoBehaviour
         {
             if (i >= room_info.Length) break;
 
-            GameObject instantiate_button = Instantiate(server_button) as GameObject;
+            GameObject instantiate_button = Instantiate(server_button);
             room_buttons.Add(instantiate_button);
 
             instantiate_button.transform.SetParent(button_parent);
@@ -90,7 +90,7 @@ public class ScrollRectOptimizer : MonoBehaviour
 
         if (pages > 1)
         {
-            button_instantiate = Instantiate(switch_button_prefab) as GameObject;
+            button_instantiate = Instantiate(switch_button_prefab);
             button_instantiate.transform.SetParent(button_parent);
             button_instantiate.transform.localScale = new Vector3(1f, 1f, 1f);
             button_instantiate.transform.localPosition = new Vector3(0, 0, 0);

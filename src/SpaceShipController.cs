@@ -117,8 +117,6 @@ public class SpaceShipController : Photon.MonoBehaviour
             CurrentSpeed -= (1.0f * Thrust) * Time.deltaTime;
         }
 
-        float speedo = (CurrentSpeed / MaxSpeed) * 100.0f;
-
         float h = CrossPlatformInputManager.GetAxis("m_Horizontal");
         float v = CrossPlatformInputManager.GetAxis("m_Vertical");
         mousePos = (new Vector3(h, v, 0f)) * 1000.0f * TurnSpeed;

@@ -28,7 +28,7 @@ public class SpisokPidorov : Photon.MonoBehaviour
 
         foreach (PhotonPlayer player in PhotonNetwork.playerList)
         {
-            GameObject instantiate = Instantiate(player_button) as GameObject;
+            GameObject instantiate = Instantiate(player_button);
             player_list_buttons.Add(instantiate);
             instantiate.transform.SetParent(gui_manager.players_list_setup.root_list);
             instantiate.transform.localScale = Vector3.one;

@@ -152,7 +152,7 @@ public class VehicleTests : GameTest
     {
         CreateServer();
         Run("PhotonServer.AddPlayer Bob");
-        var car = SitIn("Car");
+        SitIn("Car");
         Run("PhotonServer.Rpc Bob Car(Clone) Remove", "wait 0.1");
         Assert.Null(Object("Car(Clone)"));
         Assert.Equal(2f, Find<PlayerManager>().transform.position.x, 1);

@@ -510,7 +510,7 @@ namespace UnityEngine
             {
                 var p = text.Split(',').Select(s => float.Parse(s, c)).ToArray();
                 var v = new Vector3(p[0], p[1], p[2]);
-                return type == typeof(Vector3) ? v : (object)Quaternion.Euler(v);
+                return type == typeof(Vector3) ? v : Quaternion.Euler(v);
             }
             if (typeof(Component).IsAssignableFrom(type)) return Live<Component>().FirstOrDefault(x => type.IsInstanceOfType(x) && x.name == text);
             if (type == typeof(GameObject)) return Objects().FirstOrDefault(g => g.name == text);
