@@ -128,7 +128,7 @@ namespace Host
 
         // Commands stand for taps on what a scene binds: the shop, the coins and the ads' rewards are
         // reached by click and play only, and of the engine only the phone's pause.
-        static readonly Type[] services = { typeof(PlayFabLogin), typeof(MoneyAdd), typeof(ItemInventory), typeof(Shop), typeof(Relakma) };
+        static readonly Type[] services = { typeof(PlayFabLogin), typeof(MoneyAdd), typeof(ItemInventory), typeof(Shop), typeof(Reklama) };
 
         static void Reach(Type type, string member)
         {

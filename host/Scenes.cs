@@ -346,7 +346,7 @@ namespace Host
             var localization = m.AddComponent<Localization>();
             var helper = m.AddComponent<LocalizationHelper>();
             var menu = m.AddComponent<MainMenu>();
-            var reklama = m.AddComponent<Relakma>();
+            var reklama = m.AddComponent<Reklama>();
             var login = m.AddComponent<PlayFabLogin>();
             var shop = m.AddComponent<Shop>();
             var servers = m.AddComponent<ServerList>();

@@ -7,11 +7,11 @@ public class MainMenu : MonoBehaviour {
     public GameObject connect;
     public GameObject shop;
     bool connecting_process = false;
-    Relakma reklama;
+    Reklama reklama;
 
     void Awake()
     {
-        reklama = GetComponent<Relakma>();
+        reklama = GetComponent<Reklama>();
     }
 
     public void Connect()

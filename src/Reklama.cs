@@ -5,7 +5,7 @@ using AppodealAds.Unity.Common;
 /// <summary>
 /// Кошерный класс
 /// </summary>
-public class Relakma : MonoBehaviour, IRewardedVideoAdListener
+public class Reklama : MonoBehaviour, IRewardedVideoAdListener
 {
     /// <summary>
     /// Passed to Appodeal.initialize in scene 0.
