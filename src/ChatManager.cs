@@ -50,7 +50,7 @@ public class ChatManager : Photon.MonoBehaviour
         PostLine(message, green_color);
     }
 
-    public void PostMassagePrivatProp(string owner)
+    public void PostMessagePrivateProp(string owner)
     {
         PostWarning(Localization.Instance.GetWord("PrivatProp") + " " + owner);
     }

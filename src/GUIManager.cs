@@ -243,7 +243,7 @@ public class GUIManager : MonoBehaviour {
 
     public void SpawnObject(string name)
     {
-        game_manager.SpawnOjectGui(name);
+        game_manager.SpawnObjectGui(name);
     }
 
     public void SendMessage(string message)

@@ -85,7 +85,7 @@ public class GameManager : Photon.MonoBehaviour {
         SpawnPlayer(spawn_point.position, Quaternion.identity, false);
     }
 
-    public void DestroyPlayerWithSaveDate()
+    public void DestroyPlayerWithSaveData()
     {
         player_state.hp = player.GetComponent<PlayerManager>().hp;
         player_state.weapon = player.GetComponent<WeaponManager>().current_local_weapon;
@@ -135,7 +135,7 @@ public class GameManager : Photon.MonoBehaviour {
                 }
                 else
                     if (prop.photonView.isMine) PhotonNetwork.Destroy(hit.transform.gameObject);
-                    else ChatManager.Instance.PostMassagePrivatProp(prop.photonView.owner.NickName);
+                    else ChatManager.Instance.PostMessagePrivateProp(prop.photonView.owner.NickName);
             }
         }
     }
@@ -217,7 +217,7 @@ public class GameManager : Photon.MonoBehaviour {
         PhotonNetwork.InstantiateSceneObject(name, position, Quaternion.identity, 0, null);
     }
 
-    public void SpawnOjectGui(string name)
+    public void SpawnObjectGui(string name)
     {
         SpawnObject(name, player.transform.position + player.transform.forward * 4f);
     }

@@ -13,7 +13,7 @@ public class GlobalSettings : MonoBehaviour {
         else PlayerPrefs.SetFloat("Far", far);
     }
 
-    public static void SetSensetive(float value)
+    public static void SetSensitivity(float value)
     {
         sensitivity = value;
         PlayerPrefs.SetFloat("Sensivity", sensitivity);

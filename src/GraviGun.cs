@@ -62,7 +62,7 @@ public class GraviGun : Photon.MonoBehaviour {
 
         if (rotation)
         {
-            RotaionObject(new Vector2(CrossPlatformInputManager.GetAxis("m_Mouse X"), CrossPlatformInputManager.GetAxis("m_Mouse Y")));
+            RotateObject(new Vector2(CrossPlatformInputManager.GetAxis("m_Mouse X"), CrossPlatformInputManager.GetAxis("m_Mouse Y")));
         }
 
         if (CrossPlatformInputManager.GetButton("Plus")) DistancePlus(0.1f);
@@ -89,7 +89,7 @@ public class GraviGun : Photon.MonoBehaviour {
                 {
                     if (!current_prop.photonView.isMine)
                     {
-                        ChatManager.Instance.PostMassagePrivatProp(current_prop.photonView.owner.NickName);
+                        ChatManager.Instance.PostMessagePrivateProp(current_prop.photonView.owner.NickName);
                         return;
                     }
                 }
@@ -204,7 +204,7 @@ public class GraviGun : Photon.MonoBehaviour {
         gui_manager.ActivePhysicGunButtons(false);
     }
 
-    private void RotaionObject(Vector2 rot)
+    private void RotateObject(Vector2 rot)
     {
         if (!take) return;
         rot *= GlobalSettings.sensitivity / 2;

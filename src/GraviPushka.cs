@@ -183,7 +183,7 @@ public class GraviPushka : MonoBehaviour {
         }     
     }
  
-    public void RotaionObject(Vector2 rot)
+    public void RotateObject(Vector2 rot)
     {
         rot *= player_controller.camSpeed * 0.01f;
         if (!nullObject)

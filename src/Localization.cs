@@ -98,8 +98,8 @@ public class Localization : MonoBehaviour {
             return;
         }
 
-        XmlTextWriter textWritter = new XmlTextWriter(file, Encoding.GetEncoding("utf-8"));
-        textWritter.Formatting = Formatting.Indented;
+        XmlTextWriter textWriter = new XmlTextWriter(file, Encoding.GetEncoding("utf-8"));
+        textWriter.Formatting = Formatting.Indented;
 
         #region Вставка текста
 
@@ -120,8 +120,8 @@ public class Localization : MonoBehaviour {
         }
         #endregion
 
-        doc.Save(textWritter);
-        textWritter.Close();
+        doc.Save(textWriter);
+        textWriter.Close();
     }
 
     //Сторочка с нужным языком перевода для каждого UI

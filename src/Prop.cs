@@ -111,11 +111,11 @@ public class Prop : Photon.MonoBehaviour
     /// Only the owner applies the force. Other clients are kinematic and see the result through
     /// transform sync.
     /// </summary>
-    public void AddForce(float force, Vector3 positon, float radius)
+    public void AddForce(float force, Vector3 position, float radius)
     {
         if (photonView.isMine)
         {
-            rigidbody.AddExplosionForce(force, positon, radius);
+            rigidbody.AddExplosionForce(force, position, radius);
         }
     }
 

@@ -16,7 +16,7 @@ public class ScrollRectOptimizer : MonoBehaviour
     private RoomInfo[] room_info;
     private ServerList server_list;
 
-    private List<GameObject> swith_buttons = new List<GameObject>();
+    private List<GameObject> switch_buttons = new List<GameObject>();
     private List<GameObject> room_buttons = new List<GameObject>();
 
     void Awake()
@@ -54,11 +54,11 @@ public class ScrollRectOptimizer : MonoBehaviour
         }
         room_buttons.Clear();
 
-        foreach (GameObject button in swith_buttons)
+        foreach (GameObject button in switch_buttons)
         {
             if (button != null) Destroy(button);
         }
-        swith_buttons.Clear();
+        switch_buttons.Clear();
 
         int count = room_count * page - room_count;
         int count1 = count + 1;
@@ -72,7 +72,7 @@ public class ScrollRectOptimizer : MonoBehaviour
             button_instantiate.transform.localPosition = new Vector3(0, 0, 0);
             button_instantiate.GetComponent<ScrollRectOptimizerButton>().Setup(count1 + "-" + room_count1, this);
 
-            swith_buttons.Add(button_instantiate);
+            switch_buttons.Add(button_instantiate);
         }
 
         for (int i = count; i < count + room_count; i++)
@@ -96,7 +96,7 @@ public class ScrollRectOptimizer : MonoBehaviour
             button_instantiate.transform.localPosition = new Vector3(0, 0, 0);
             button_instantiate.GetComponent<ScrollRectOptimizerButton>().Setup(count1 + "-" + room_count1, this);
             
-            swith_buttons.Add(button_instantiate);
+            switch_buttons.Add(button_instantiate);
         }
     }
 

@@ -48,7 +48,7 @@ public class Settings : MonoBehaviour
 
     public void SetSensitivity(float value)
     {
-        GlobalSettings.SetSensetive(value);
+        GlobalSettings.SetSensitivity(value);
     }
 
     public void SetFar(float value)

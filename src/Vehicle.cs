@@ -267,7 +267,7 @@ public class Vehicle : Photon.MonoBehaviour {
         {
             if (!photonView.isMine && RoomProperties.GetGameMode() == RoomProperties.GameMode.Building_Private)
             {
-                ChatManager.Instance.PostMassagePrivatProp(photonView.owner.NickName);
+                ChatManager.Instance.PostMessagePrivateProp(photonView.owner.NickName);
                 return false;
             }
         }

@@ -124,7 +124,7 @@ public class VehicleManager : Photon.MonoBehaviour {
             cur_vehicle.SetupVisualPlayer();
         }
         player_in_car = true;
-        game_manager.DestroyPlayerWithSaveDate();
+        game_manager.DestroyPlayerWithSaveData();
         EnableVehicleCamera(cur_vehicle);
         cur_vehicle.EnableOrDisableController(cur_vehicle.IsDriver());
         sit_down_process = false;
