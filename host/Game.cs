@@ -149,9 +149,9 @@ namespace Host
             Reach(type, member);
             if (type == typeof(PhotonServer) || type == typeof(Engine)) return null;
             if (!typeof(Component).IsAssignableFrom(type)) throw new ArgumentException("no component or other player's part " + name);
-            var t2 = type;
+            var component_type = type;
             int index = m.Groups[2].Success ? int.Parse(m.Groups[2].Value) : 0;
-            return Engine.Live<Component>().Where(c => t2.IsInstanceOfType(c)).ElementAtOrDefault(index) ?? throw new ArgumentException("no active " + text);
+            return Engine.Live<Component>().Where(c => component_type.IsInstanceOfType(c)).ElementAtOrDefault(index) ?? throw new ArgumentException("no active " + text);
         }
 
         static string Call(string path, string[] args)

@@ -6,7 +6,7 @@ public class PlayerLook : Photon.MonoBehaviour
     public Transform camera;
     public Transform look_point;
 
-    public float f1 = 0.3f;
+    public float look_at_weight = 0.3f;
     
     private Animator animator;
     private Vector3 look_vector;
@@ -44,6 +44,6 @@ public class PlayerLook : Photon.MonoBehaviour
         if (photonView.isMine) return;
         
         animator.SetLookAtPosition(look_point.position);
-        animator.SetLookAtWeight(f1,1);
+        animator.SetLookAtWeight(look_at_weight,1);
     }
 }

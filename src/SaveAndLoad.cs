@@ -183,28 +183,28 @@ public class SaveAndLoad : MonoBehaviour
 
             bool kinematic = GetBool(element, "Kinematic");
 
-            GameObject temp;
+            GameObject spawned_object;
 
             if (RoomProperties.GetGameMode() == RoomProperties.GameMode.Building_Free)
             {
                 // Free mode makes room-owned scene objects. Private mode gives the loading client
                 // ownership.
-                temp = PhotonNetwork.InstantiateSceneObject(element.Name, position, Quaternion.Euler(rotation), 0, null);
+                spawned_object = PhotonNetwork.InstantiateSceneObject(element.Name, position, Quaternion.Euler(rotation), 0, null);
             }
             else
             {
-                temp = PhotonNetwork.Instantiate(element.Name, position, Quaternion.Euler(rotation), 0);
+                spawned_object = PhotonNetwork.Instantiate(element.Name, position, Quaternion.Euler(rotation), 0);
             }
 
             // Kinematic is set only when true. Otherwise the prefab's default stays.
             if(kinematic)
             {
-                temp.GetComponent<Prop>().SetKinematic(kinematic);
+                spawned_object.GetComponent<Prop>().SetKinematic(kinematic);
             }
-            if(temp.tag == "Vehicle")
+            if(spawned_object.tag == "Vehicle")
             {
                 float vehicle_hp = GetFloat(element, "Hp");
-                Vehicle vehicle = temp.GetComponent<Vehicle>();
+                Vehicle vehicle = spawned_object.GetComponent<Vehicle>();
 
                 // Hp is applied only when it is in (0, max_hp]. A missing Hp reads as 0 and leaves
                 // the prefab's value.

@@ -60,9 +60,9 @@ public class ScrollRectOptimizer : MonoBehaviour
         }
         switch_buttons.Clear();
 
-        int count = room_count * page - room_count;
-        int count1 = count + 1;
-        int room_count1 = (count + room_count > room_info.Length) ? room_info.Length : (count + room_count);
+        int first_index = room_count * page - room_count;
+        int first_room = first_index + 1;
+        int last_room = (first_index + room_count > room_info.Length) ? room_info.Length : (first_index + room_count);
 
         if (pages > 1)
         {
@@ -70,12 +70,12 @@ public class ScrollRectOptimizer : MonoBehaviour
             button_instantiate.transform.SetParent(button_parent);
             button_instantiate.transform.localScale = new Vector3(1f, 1f, 1f);
             button_instantiate.transform.localPosition = new Vector3(0, 0, 0);
-            button_instantiate.GetComponent<ScrollRectOptimizerButton>().Setup(count1 + "-" + room_count1, this);
+            button_instantiate.GetComponent<ScrollRectOptimizerButton>().Setup(first_room + "-" + last_room, this);
 
             switch_buttons.Add(button_instantiate);
         }
 
-        for (int i = count; i < count + room_count; i++)
+        for (int i = first_index; i < first_index + room_count; i++)
         {
             if (i >= room_info.Length) break;
 
@@ -94,7 +94,7 @@ public class ScrollRectOptimizer : MonoBehaviour
             button_instantiate.transform.SetParent(button_parent);
             button_instantiate.transform.localScale = new Vector3(1f, 1f, 1f);
             button_instantiate.transform.localPosition = new Vector3(0, 0, 0);
-            button_instantiate.GetComponent<ScrollRectOptimizerButton>().Setup(count1 + "-" + room_count1, this);
+            button_instantiate.GetComponent<ScrollRectOptimizerButton>().Setup(first_room + "-" + last_room, this);
             
             switch_buttons.Add(button_instantiate);
         }

@@ -39,8 +39,8 @@ public class VehicleManager : Photon.MonoBehaviour {
 
     public void SitDownVehicle(Vehicle vehicle)
     {
-        var pr = vehicle.gameObject.GetComponent<Prop>();
-        if(pr.take || !vehicle.CanSit() || vehicle.destroy || sit_down_process)
+        var prop = vehicle.gameObject.GetComponent<Prop>();
+        if(prop.take || !vehicle.CanSit() || vehicle.destroy || sit_down_process)
         {
             return;
         }
