@@ -82,7 +82,7 @@ public class GUIManager : MonoBehaviour {
                 gui_setup.car_panel.SetActive(true);
                 break;
             case GuiState.Aeroplane:
-                gui_setup.aeroplane_panel.SetActive(true); ;
+                gui_setup.aeroplane_panel.SetActive(true);
                 break;
             case GuiState.Helicopter:
                 gui_setup.helicopter_panel.SetActive(true);
@@ -169,7 +169,7 @@ public class GUIManager : MonoBehaviour {
         players_list_setup.player_list_panel.gameObject.SetActive(true);
     }
     #endregion
-    #region Circle Hp countrol
+    #region Circle Hp control
     public void SetSliderHpValue(float value, float max_value)
     {
         hp_slider.maxValue = max_value;
